@@ -1,0 +1,9 @@
+/*
+ * Declares DecConversion as an empty internal class with no members.
+ */
+namespace OPHelper
+{
+    internal class DecConversion
+    {
+    }
+}
