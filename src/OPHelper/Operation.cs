@@ -370,7 +370,7 @@ namespace OPHelper
         {
             string strRet = source.Replace(oldValue, newValue);
             int pos = strRet.IndexOf(oldValue, StringComparison.OrdinalIgnoreCase);
-            if (pos > 0 && ignoreCase)
+            if (pos >= 0 && ignoreCase)
             {
                 oldValue = strRet.Substring(pos, oldValue.Length);
                 return Replace(strRet, oldValue, newValue, ignoreCase);
@@ -1291,6 +1291,7 @@ namespace OPHelper
             string ret = "";
             try
             {
+                if (source.StartsWith("{{")) source = source.Substring(1, source.Length - 2);
                 var json = (JContainer)JsonConvert.DeserializeObject(source);
                 if(json is JArray)
                 {
@@ -1299,7 +1300,7 @@ namespace OPHelper
                 }
                 else if(json is JObject)
                 {
-                    Dictionary<string, object> dic = JsonToDictionary(source);
+                    Dictionary<string, object> dic = json.ToObject<Dictionary<string, object>>();
                     foreach (KeyValuePair<string, object> kv in dic)
                     {
                         string v = Convert.ToString(kv.Value);
