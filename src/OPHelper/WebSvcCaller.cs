@@ -5,6 +5,7 @@
  * SoapPassword, the credentials that ValiSoapHeader checks, come from the application settings of
  * those names.
  */
+using System;
 using System.Collections;
 using System.Data;
 using System.IO;
@@ -52,7 +53,7 @@ namespace OPHelper
             body.Append("<" + methodName + " xmlns=\"" + SecurityElement.Escape(xmlNs) + "\">");
             foreach (DictionaryEntry par in pars)
             {
-                body.Append("<" + par.Key + ">" + SecurityElement.Escape(System.Convert.ToString(par.Value)) + "</" + par.Key + ">");
+                body.Append("<" + par.Key + ">" + SecurityElement.Escape(Convert.ToString(par.Value)) + "</" + par.Key + ">");
             }
             body.Append("</" + methodName + "></soap:Body></soap:Envelope>");
 
@@ -112,7 +113,7 @@ namespace OPHelper
                 {
                     text.Append("&");
                 }
-                text.Append(WebUtility.UrlEncode(par.Key.ToString()) + "=" + WebUtility.UrlEncode(System.Convert.ToString(par.Value)));
+                text.Append(WebUtility.UrlEncode(par.Key.ToString()) + "=" + WebUtility.UrlEncode(Convert.ToString(par.Value)));
             }
             return text.ToString();
         }
