@@ -79,9 +79,10 @@ namespace OPHelper
                 // For c2 = 0xA1 the column is 33 - 32 - 1 = 0, so bytes 0xD8 0xA1 read
                 // FirstLetterTable[0][0].
                 int num4 = ((int)c2 & 127) - 32 - 1;
-                // Only rows 0 to 31 and columns 0 to 93 are looked up; other results, including
-                // negatives from a low trail byte, return the original character.
-                if (num3 >= 0 && num3 <= 31 && num4 >= 0 && num4 <= 93)
+                // Only rows and columns 0 to 93 that FirstLetterTable holds are looked up; other
+                // results, including negatives from a low trail byte, return the original character.
+                if (num3 >= 0 && num3 < ChineseToPinYin.FirstLetterTable.Length && num4 >= 0 && num4 <= 93
+                    && num4 < ChineseToPinYin.FirstLetterTable[num3].Length)
                 {
                     result = ChineseToPinYin.FirstLetterTable[num3][num4];
                     return result;

@@ -248,7 +248,7 @@ namespace OPHelper
                 {
                     lst.Add((T) child);
                 }
-                lst.AddRange(GetChildObjects<T>(child));
+                lst.AddRange(GetChildObjects<T>(child, containNullName));
             }
             return lst;
         }
@@ -426,7 +426,7 @@ namespace OPHelper
                         {
                             if (dr[columnName] != DBNull.Value && dr[columnName] is DateTime)
                             {
-                                strType = ((DateTime)dr[columnName]).ToString("yyyy/MM/dd hh:mm:ss");
+                                strType = ((DateTime)dr[columnName]).ToString("yyyy/MM/dd HH:mm:ss");
                             }
                             else
                             {
@@ -436,9 +436,13 @@ namespace OPHelper
                     }
                     if (Convert.IsDBNull(strType))
                         strType = null;
-                    if (propertyinfo.CanWrite)
+                    if (propertyinfo.CanWrite && index != -1)
                     {
-                        propertyinfo.SetValue(o, strType, null);
+                        Type propType = Nullable.GetUnderlyingType(propertyinfo.PropertyType) ?? propertyinfo.PropertyType;
+                        object value = strType;
+                        if (propType != typeof(string))
+                            value = Convert.IsDBNull(dr[index]) ? null : Convert.ChangeType(dr[index], propType);
+                        propertyinfo.SetValue(o, value, null);
                     }
                 }
                 datas.Add(o);
@@ -639,7 +643,10 @@ namespace OPHelper
             {
                 string fName = mo["Description"] as string;
                 if (!(bool)mo["IPEnabled"])
+                {
+                    mo.Dispose();
                     continue;
+                }
                 if (fName.ToLower().Contains("vmware") ||
                     fName.ToLower().Contains("vpn") ||
                     fName.ToLower().Contains("virtual") ||
@@ -647,6 +654,7 @@ namespace OPHelper
                     fName.ToLower().Contains("hyper-v") ||
                     fName.ToLower().Contains("loopback"))
                 {
+                    mo.Dispose();
                     continue;
                 }
                 string[] ips = mo["IPAddress"] as string[];
@@ -662,6 +670,8 @@ namespace OPHelper
                 }
                 mo.Dispose();
             }
+            moc.Dispose();
+            mc.Dispose();
             return ret;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1023,9 +1033,9 @@ namespace OPHelper
                         while ((theEntry = s.GetNextEntry()) != null)
                         {
                             String strFileName = Path.GetFileName(theEntry.Name);
-                            strFileName = DefaultDir + @"\" + strFileName;
                             if (strFileName != String.Empty)
                             {
+                                strFileName = DefaultDir + @"\" + strFileName;
                                 //将读出来的压缩文件写向创建的临时文件
                                 int size = 2048;
                                 byte[] data = new byte[2048];
@@ -1129,8 +1139,7 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Dictionary<string, object> JsonToDictionary(string json)
         {
-            if (json.Substring(0, 1) == "{") json = json.Substring(1);
-            if (json.Substring(json.Length - 1) == "}") json = json.Substring(0, json.Length - 1);
+            if (json.StartsWith("{{")) json = json.Substring(1, json.Length - 2);
             Dictionary<string, object> ret = (Dictionary<string, object>)JsonConvert.DeserializeObject(json, typeof(Dictionary<string, object>));
             return ret;
         }
@@ -1300,7 +1309,7 @@ namespace OPHelper
                 }
                 else if(json is JObject)
                 {
-                    Dictionary<string, object> dic = json.ToObject<Dictionary<string, object>>();
+                    Dictionary<string, object> dic = JsonToDictionary(source);
                     foreach (KeyValuePair<string, object> kv in dic)
                     {
                         string v = Convert.ToString(kv.Value);
@@ -1600,7 +1609,7 @@ namespace OPHelper
                         dataset.EnforceConstraints = false;
                         foreach (XmlNode coTemp in coNode)
                         {
-                            coTemp.InnerText = Convert.ToDateTime(coTemp.InnerText).ToString("yyyy/MM/dd hh:mm:ss");
+                            coTemp.InnerText = Convert.ToDateTime(coTemp.InnerText).ToString("yyyy/MM/dd HH:mm:ss");
                         }
                     }
                 }
@@ -1626,7 +1635,7 @@ namespace OPHelper
                         ds.EnforceConstraints = false;
                         foreach (XmlNode coTemp in coNode)
                         {
-                            coTemp.InnerText = Convert.ToDateTime(coTemp.InnerText).ToString("yyyy/MM/dd hh:mm:ss");
+                            coTemp.InnerText = Convert.ToDateTime(coTemp.InnerText).ToString("yyyy/MM/dd HH:mm:ss");
                         }
                     }
                 }

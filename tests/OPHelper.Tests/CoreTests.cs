@@ -24,6 +24,17 @@ namespace OPHelper.Tests
         public string When { get; set; }
     }
 
+    public class RowBase
+    {
+        public string Note { get; set; } = "kept";
+    }
+
+    public class TypedRow : RowBase
+    {
+        public int Id { get; set; }
+        public DateTime When { get; set; }
+    }
+
     public class CoreTests
     {
         [Fact]
@@ -84,7 +95,11 @@ namespace OPHelper.Tests
             Row row = Assert.Single(Operation.ReadDataToList<Row>(dt));
             Assert.Equal("7", row.Id);
             Assert.Equal("x", row.Name);
-            Assert.Equal("2024/05/06 01:04:05", row.When);
+            Assert.Equal("2024/05/06 13:04:05", row.When);
+            TypedRow typed = Assert.Single(Operation.ReadDataToList<TypedRow>(dt));
+            Assert.Equal(7, typed.Id);
+            Assert.Equal(new DateTime(2024, 5, 6, 13, 4, 5), typed.When);
+            Assert.Equal("kept", typed.Note);
         }
 
         [Fact]
@@ -131,6 +146,8 @@ namespace OPHelper.Tests
         public void PinYinInitials()
         {
             Assert.Equal("ZGRabc1", Operation.ToPinYin("中国人abc1"));
+            // Level-2 codes past the table's rows (鑫) or past a row's end (厣) keep the character.
+            Assert.Equal("鑫厣", Operation.ToPinYin("鑫厣"));
         }
 
         [Fact]

@@ -52,6 +52,16 @@ namespace OPHelper.Tests
             Assert.True(Operation.UnZipFile(Path.Combine(dir, "a.zip"), outDir));
             Assert.Equal("zip me", File.ReadAllText(Path.Combine(outDir, "a.txt")));
             Assert.False(Operation.ZipFile(Path.Combine(dir, "none.txt")));
+
+            string withFolder = Path.Combine(dir, "folder.zip");
+            using (var zip = new ZipOutputStream(File.Create(withFolder)))
+            {
+                zip.PutNextEntry(new ZipEntry("sub/"));
+                zip.PutNextEntry(new ZipEntry("sub/b.txt"));
+                zip.Write(new byte[] { 98 }, 0, 1);
+            }
+            Assert.True(Operation.UnZipFile(withFolder, outDir));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(outDir, "b.txt")));
         }
 
         [Fact]

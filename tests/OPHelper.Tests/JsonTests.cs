@@ -61,6 +61,7 @@ namespace OPHelper.Tests
             Dictionary<string, object> back = Operation.JsonToDictionary(Operation.DictionaryToJson(dic));
             Assert.Equal(1L, back["a"]);
             Assert.Equal("x", back["b"]);
+            Assert.Equal(2L, Operation.JsonToDictionary("{\"c\":2,\"a\":{\"b\":1}}")["c"]);
             Assert.Empty(Operation.ArrayToDictionary(new[] { "a" }, new object[0]));
 
             var ps = new DbParameter[]
@@ -124,12 +125,15 @@ namespace OPHelper.Tests
             Assert.Equal(2, Operation.ConvertXMLDocToDataSet(doc).Tables[0].Rows.Count);
 
             DataTable dt = Table();
-            dt.Rows.Add(3, "c");
+            dt.Columns.Add("When", typeof(System.DateTime));
+            dt.Rows.Add(3, "c", new System.DateTime(2024, 5, 6, 14, 0, 0));
             string xml = Operation.ConvertDataTableToXmlStr(dt);
             Assert.Contains("<Name>c</Name>", xml);
             var set = new DataSet("S");
             set.Tables.Add(dt);
-            Assert.Equal("c", Operation.ConvertDataSetToXMLDoc(set).SelectSingleNode("/S/T/Name").InnerText);
+            XmlDocument back = Operation.ConvertDataSetToXMLDoc(set);
+            Assert.Equal("c", back.SelectSingleNode("/S/T/Name").InnerText);
+            Assert.Equal("2024/05/06 14:00:00", back.SelectSingleNode("/S/T/When").InnerText);
         }
     }
 }
