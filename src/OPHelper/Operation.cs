@@ -372,6 +372,9 @@ namespace OPHelper
             int pos = strRet.IndexOf(oldValue, StringComparison.OrdinalIgnoreCase);
             if (pos >= 0 && ignoreCase)
             {
+                // A newValue that holds oldValue in any case would be found again in strRet without end.
+                if (newValue.IndexOf(oldValue, StringComparison.OrdinalIgnoreCase) >= 0)
+                    return Regex.Replace(source, Regex.Escape(oldValue), newValue.Replace("$", "$$"), RegexOptions.IgnoreCase);
                 oldValue = strRet.Substring(pos, oldValue.Length);
                 return Replace(strRet, oldValue, newValue, ignoreCase);
             }

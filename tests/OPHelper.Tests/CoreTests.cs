@@ -76,6 +76,7 @@ namespace OPHelper.Tests
             Assert.Empty(Operation.SplitToList("", "x"));
             Assert.Equal("hi hi", Operation.Replace("Hello hello", "HELLO", "hi"));
             Assert.Equal("Hello hello", Operation.Replace("Hello hello", "HELLO", "hi", false));
+            Assert.Equal("ID ID", Operation.Replace("id Id", "id", "ID"));
             Assert.True(Operation.Contains("ABC", "b"));
             Assert.True(Operation.Contains((object)123, "2"));
             Assert.True(Operation.Contains((object)"xyz", new[] { "a", "Y" }));
