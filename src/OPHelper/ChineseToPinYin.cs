@@ -20,12 +20,11 @@ namespace OPHelper
         public static string ToPY(string HanZi)
         {
             string result = "";
-            int num = HanZi.Length;
-            for (int i = 0; i <= num - 1; i++)
+            for (int i = 0; i < HanZi.Length; i++)
             {
                 // Substring(i, 1) takes a single UTF-16 unit, so a character outside the Basic
                 // Multilingual Plane is handled as two separate halves.
-                result += ChineseToPinYin.GetFirstChar(HanZi.Substring(i, 1)).ToString();
+                result += GetFirstChar(HanZi.Substring(i, 1)).ToString();
             }
             return result;
         }
@@ -34,14 +33,14 @@ namespace OPHelper
         /// Inclusive on both ends: In(45217, 45252, 45217) and In(45217, 45252, 45252) are both
         /// true.
         /// </summary>
-        private static bool In(int lp, int hp, int value)
+        private static bool In(int low, int high, int value)
         {
-            return value <= hp && value >= lp;
+            return value <= high && value >= low;
         }
 
         private static char GetFirstChar(string chineseChar)
         {
-            byte[] bytes = ChineseToPinYin.GbEncoding.GetBytes(chineseChar);
+            byte[] bytes = GbEncoding.GetBytes(chineseChar);
             char result;
             // Only a two-byte encoding is treated as a Chinese character; a single-byte result, as
             // for an ASCII letter or digit, returns the input character as is.
@@ -51,7 +50,7 @@ namespace OPHelper
             }
             else
             {
-                result = ChineseToPinYin.GetChar(bytes[0], bytes[1], chineseChar);
+                result = GetChar(bytes[0], bytes[1], chineseChar);
             }
             return result;
         }
@@ -63,28 +62,26 @@ namespace OPHelper
         /// </summary>
         private static char GetChar(byte c1, byte c2, string originChar)
         {
-            int num = (int)(c1 << 8);
-            byte c3 = c2;
             // Example: bytes 0xB0 and 0xA1 give 176 * 256 + 161 = 45217, the lowest code of the
             // 'A' range.
-            int num2 = num + (int)c3;
+            int code = (c1 << 8) + c2;
             char result;
             // Codes above 55289 skip the ladder, whose last range ends exactly there, and go to
             // the table instead.
-            if (num2 > 55289)
+            if (code > 55289)
             {
                 // Masking with 127 drops the high bit before the offsets; for c1 = 0xD8 the row is
                 // 88 - 32 - 56 = 0.
-                int num3 = ((int)c1 & 127) - 32 - 56;
+                int row = (c1 & 127) - 32 - 56;
                 // For c2 = 0xA1 the column is 33 - 32 - 1 = 0, so bytes 0xD8 0xA1 read
                 // FirstLetterTable[0][0].
-                int num4 = ((int)c2 & 127) - 32 - 1;
+                int column = (c2 & 127) - 32 - 1;
                 // Only rows and columns 0 to 93 that FirstLetterTable holds are looked up; other
                 // results, including negatives from a low trail byte, return the original character.
-                if (num3 >= 0 && num3 < ChineseToPinYin.FirstLetterTable.Length && num4 >= 0 && num4 <= 93
-                    && num4 < ChineseToPinYin.FirstLetterTable[num3].Length)
+                if (row >= 0 && row < FirstLetterTable.Length && column >= 0 && column <= 93
+                    && column < FirstLetterTable[row].Length)
                 {
-                    result = ChineseToPinYin.FirstLetterTable[num3][num4];
+                    result = FirstLetterTable[row][column];
                     return result;
                 }
                 result = originChar[0];
@@ -93,95 +90,95 @@ namespace OPHelper
             {
                 // Ranges are tested in ascending order and the first match wins; no branch yields
                 // I, U or V. A code below 45217, such as 0xA1A1 = 41377, falls through every test.
-                if (ChineseToPinYin.In(45217, 45252, num2))
+                if (In(45217, 45252, code))
                 {
                     result = 'A';
                 }
-                else if (ChineseToPinYin.In(45253, 45760, num2))
+                else if (In(45253, 45760, code))
                 {
                     result = 'B';
                 }
-                else if (ChineseToPinYin.In(45761, 46317, num2))
+                else if (In(45761, 46317, code))
                 {
                     result = 'C';
                 }
-                else if (ChineseToPinYin.In(46318, 46825, num2))
+                else if (In(46318, 46825, code))
                 {
                     result = 'D';
                 }
-                else if (ChineseToPinYin.In(46826, 47009, num2))
+                else if (In(46826, 47009, code))
                 {
                     result = 'E';
                 }
-                else if (ChineseToPinYin.In(47010, 47296, num2))
+                else if (In(47010, 47296, code))
                 {
                     result = 'F';
                 }
-                else if (ChineseToPinYin.In(47297, 47613, num2))
+                else if (In(47297, 47613, code))
                 {
                     result = 'G';
                 }
-                else if (ChineseToPinYin.In(47614, 48118, num2))
+                else if (In(47614, 48118, code))
                 {
                     result = 'H';
                 }
-                else if (ChineseToPinYin.In(48119, 49061, num2))
+                else if (In(48119, 49061, code))
                 {
                     result = 'J';
                 }
-                else if (ChineseToPinYin.In(49062, 49323, num2))
+                else if (In(49062, 49323, code))
                 {
                     result = 'K';
                 }
-                else if (ChineseToPinYin.In(49324, 49895, num2))
+                else if (In(49324, 49895, code))
                 {
                     result = 'L';
                 }
-                else if (ChineseToPinYin.In(49896, 50370, num2))
+                else if (In(49896, 50370, code))
                 {
                     result = 'M';
                 }
-                else if (ChineseToPinYin.In(50371, 50613, num2))
+                else if (In(50371, 50613, code))
                 {
                     result = 'N';
                 }
-                else if (ChineseToPinYin.In(50614, 50621, num2))
+                else if (In(50614, 50621, code))
                 {
                     result = 'O';
                 }
-                else if (ChineseToPinYin.In(50622, 50905, num2))
+                else if (In(50622, 50905, code))
                 {
                     result = 'P';
                 }
-                else if (ChineseToPinYin.In(50897, 51386, num2))
+                else if (In(50897, 51386, code))
                 {
                     result = 'Q';
                 }
-                else if (ChineseToPinYin.In(51387, 51445, num2))
+                else if (In(51387, 51445, code))
                 {
                     result = 'R';
                 }
-                else if (ChineseToPinYin.In(51446, 52217, num2))
+                else if (In(51446, 52217, code))
                 {
                     result = 'S';
                 }
-                else if (ChineseToPinYin.In(52218, 52697, num2))
+                else if (In(52218, 52697, code))
                 {
                     result = 'T';
                 }
-                else if (ChineseToPinYin.In(52698, 52979, num2))
+                else if (In(52698, 52979, code))
                 {
                     result = 'W';
                 }
-                else if (ChineseToPinYin.In(52980, 53688, num2))
+                else if (In(52980, 53688, code))
                 {
                     result = 'X';
                 }
-                else if (ChineseToPinYin.In(53689, 54480, num2))
+                else if (In(53689, 54480, code))
                 {
                     result = 'Y';
                 }
-                else if (ChineseToPinYin.In(54481, 55289, num2))
+                else if (In(54481, 55289, code))
                 {
                     result = 'Z';
                 }
