@@ -1101,10 +1101,10 @@ namespace OPHelper
                         Type colType = dt.Columns[i].DataType;
                         if (colType == typeof(Int16)) dt.Rows[0][colName] = 0;
                         else if (colType == typeof(Int32)) dt.Rows[0][colName] = 1;
-                        else if (colType == typeof(Int64)) dt.Rows[0][colName] = -9223372036854775808;
+                        else if (colType == typeof(Int64)) dt.Rows[0][colName] = long.MinValue;
                         else if (colType == typeof(byte)) dt.Rows[0][colName] = 0;
-                        else if (colType == typeof(double)) dt.Rows[0][colName] = -1.7976931348623157e308;
-                        else if (colType == typeof(decimal)) dt.Rows[0][colName] = -79228162514264337593543950335m;
+                        else if (colType == typeof(double)) dt.Rows[0][colName] = double.MinValue;
+                        else if (colType == typeof(decimal)) dt.Rows[0][colName] = decimal.MinValue;
                         else if (colType == typeof(DateTime)) dt.Rows[0][colName] = DateTime.MinValue;
                         else if (colType == typeof(bool)) dt.Rows[0][colName] = false;
                         else dt.Rows[0][colName] = DBNull.Value;
@@ -1192,13 +1192,13 @@ namespace OPHelper
                 tmp.Size = Convert.ToInt32(kv.Value[1]);
                 switch (Convert.ToInt32(kv.Value[2]))
                 {
-                    case 2:
+                    case (int)ParameterDirection.Output:
                         tmp.Direction = ParameterDirection.Output;
                         break;
-                    case 3:
+                    case (int)ParameterDirection.InputOutput:
                         tmp.Direction = ParameterDirection.InputOutput;
                         break;
-                    case 6:
+                    case (int)ParameterDirection.ReturnValue:
                         tmp.Direction = ParameterDirection.ReturnValue;
                         break;
                     default:
@@ -1600,7 +1600,7 @@ namespace OPHelper
             XmlDataDocument xmlDataDoc = new System.Xml.XmlDataDocument(dataset);
             for (int j = 0; j < dataset.Tables[0].Columns.Count; j++)
             {
-                if (dataset.Tables[0].Columns[j].DataType == System.Type.GetType("System.DateTime"))
+                if (dataset.Tables[0].Columns[j].DataType == typeof(DateTime))
                 {
                     string coName = dataset.Tables[0].Columns[j].ColumnName;
                     XmlElement root = xmlDataDoc.DocumentElement;
@@ -1626,7 +1626,7 @@ namespace OPHelper
 
             for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
             {
-                if (ds.Tables[0].Columns[j].DataType == System.Type.GetType("System.DateTime"))
+                if (ds.Tables[0].Columns[j].DataType == typeof(DateTime))
                 {
                     string coName = ds.Tables[0].Columns[j].ColumnName;
                     XmlElement root = xmlDataDoc.DocumentElement;
