@@ -143,8 +143,7 @@ namespace OPHelper
             {
                 if (propertys[i].DeclaringType == type && !propertys[i].Name.ToUpper().Equals("PROPLEN"))
                 {
-                    string strType = propertys[i].Name;
-                    object val = GetPropertyValue(obj, strType);
+                    GetPropertyValue(obj, propertys[i].Name);
                     names[len] = propertys[i].Name;
                     len++;
                 }
@@ -164,9 +163,7 @@ namespace OPHelper
             {
                 if (propertys[i].DeclaringType == type && !propertys[i].Name.ToUpper().Equals("PROPLEN"))
                 {
-                    string strType = propertys[i].Name;
-                    object val = GetPropertyValue(obj, strType);
-                    names[len] = val;
+                    names[len] = GetPropertyValue(obj, propertys[i].Name);
                     len++;
                 }
             }
@@ -175,12 +172,10 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static object[] GetPropertyValues(object obj, string[] fieldNames)
         {
-            int len = fieldNames.Length;
-            object[] values = new object[len];
+            object[] values = new object[fieldNames.Length];
             for (int i = 0; i < fieldNames.Length; i++)
             {
-                object val = GetPropertyValue(obj, fieldNames[i]);
-                values[i] = val;
+                values[i] = GetPropertyValue(obj, fieldNames[i]);
             }
             return values;
         }
@@ -462,7 +457,7 @@ namespace OPHelper
         public static string IniReadValue(string cSection, string cKey, string cFilePath)
         {
             var temp = new StringBuilder(255);
-            var i = GetPrivateProfileString(cSection, cKey, "", temp, 255, cFilePath);
+            GetPrivateProfileString(cSection, cKey, "", temp, 255, cFilePath);
             return temp.ToString();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -548,7 +543,7 @@ namespace OPHelper
             for (i = 0; i < cS.Length; i++)
             {
                 ushort nk = (ushort)(nKey >> 12);
-                byte nk2 = Convert.ToByte(Convert.ToChar(cS[i]));
+                byte nk2 = Convert.ToByte(cS[i]);
                 ushort nk3 = (ushort)(nk2 ^ nk);
                 string ss = Convert.ToChar(nk3).ToString();
                 ret += ss;
@@ -822,19 +817,14 @@ namespace OPHelper
         {
             byte[] bt = HexStrToByte(val);
             byte[] nBt = new byte[bt.Length + 2];
-            int i;
-            int j;
-            int intValue;
-            int intPolynom;
-            intValue = 0xffff;
-            intPolynom = 0xA001;
-            for (i = 0; i < bt.Length; i++)
+            int intValue = 0xffff;
+            int intPolynom = 0xA001;
+            for (int i = 0; i < bt.Length; i++)
             {
                 intValue ^= bt[i];
-                for (j = 0; j < 8; j++)
+                for (int j = 0; j < 8; j++)
                 {
-                    int tmpBit;
-                    tmpBit = intValue & 0x0001;
+                    int tmpBit = intValue & 0x0001;
                     intValue >>= 1;
                     if (tmpBit == 1)
                         intValue ^= intPolynom;
@@ -1040,21 +1030,13 @@ namespace OPHelper
                             {
                                 strFileName = DefaultDir + @"\" + strFileName;
                                 //将读出来的压缩文件写向创建的临时文件
-                                int size = 2048;
                                 byte[] data = new byte[2048];
-                                size = s.Read(data, 0, data.Length);
+                                int size = s.Read(data, 0, data.Length);
                                 using (FileStream fsw = File.Create(strFileName))
                                 {
                                     while (size > 0)
                                     {
-                                        if (size > 0)
-                                        {
-                                            fsw.Write(data, 0, size);
-                                        }
-                                        else
-                                        {
-                                            break;
-                                        }
+                                        fsw.Write(data, 0, size);
                                         size = s.Read(data, 0, data.Length);
                                     }
                                 }
@@ -1185,8 +1167,7 @@ namespace OPHelper
             int index = 0;
             foreach (KeyValuePair<string, object[]> kv in param)
             {
-                DbParameter tmp;
-                tmp = new SqlParameter();
+                DbParameter tmp = new SqlParameter();
                 tmp.ParameterName = kv.Key;
                 tmp.Value = kv.Value[0];
                 tmp.Size = Convert.ToInt32(kv.Value[1]);
@@ -1229,7 +1210,7 @@ namespace OPHelper
             }
             else if (obj is DbParameter[])
             {
-                ret = Operation.DbParameterToJson((DbParameter[])(obj));
+                ret = Operation.DbParameterToJson((DbParameter[])obj);
             }
             else
                 ret = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented);
@@ -1241,18 +1222,15 @@ namespace OPHelper
             T ret = default(T);
             if (typeof(T) == typeof(DataTable))
             {
-                DataTable dt = Operation.JsonToDataTable(json);
-                ret = (T)(object)dt;
+                ret = (T)(object)Operation.JsonToDataTable(json);
             }
             else if (typeof(T) == typeof(Dictionary<string, object>))
             {
-                Dictionary<string, object> dic = Operation.JsonToDictionary(json);
-                ret = (T)(object)dic;
+                ret = (T)(object)Operation.JsonToDictionary(json);
             }
             else if (typeof(T) == typeof(DbParameter[]))
             {
-                DbParameter[] parameters = Operation.JsonToDbParameter(json);
-                ret = (T)(object)parameters;
+                ret = (T)(object)Operation.JsonToDbParameter(json);
             }
             else
                 ret = (T)JsonConvert.DeserializeObject(json, typeof(T));
@@ -1307,7 +1285,7 @@ namespace OPHelper
                 var json = (JContainer)JsonConvert.DeserializeObject(source);
                 if(json is JArray)
                 {
-                    string jStr = Convert.ToString(((JArray)(json))[0]);
+                    string jStr = Convert.ToString(((JArray)json)[0]);
                     ret = GetKeyValue(jStr, keyName);
                 }
                 else if(json is JObject)
@@ -1504,12 +1482,10 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool InsertFromWebService(string URL, string tbName, Dictionary<string, object> dic)
         {
-            bool ret = false;
             string json = DictionaryToJson(dic);
             string[] names = new string[] { "_TableName", "_Data" };
             Object[] values = new Object[] { tbName, json };
-            ret = IUDFromWebService(URL, "InsertDB", names, values);
-            return ret;
+            return IUDFromWebService(URL, "InsertDB", names, values);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool InsertFromWebService(string URL, string tbName, string[] fieldNames, object[] fieldValues)
@@ -1520,12 +1496,10 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UpdateFromWebService(string URL, string tbName, Dictionary<string, object> dic, string where)
         {
-            bool ret = false;
             string json = DictionaryToJson(dic);
             string[] names = new string[] { "_TableName", "_Data", "_Where" };
             Object[] values = new Object[] { tbName, json, where };
-            ret = IUDFromWebService(URL, "UpdateDB", names, values);
-            return ret;
+            return IUDFromWebService(URL, "UpdateDB", names, values);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UpdateFromWebService(string URL, string tbName, string[] fieldNames, object[] fieldValues, string where)
@@ -1536,11 +1510,9 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DeleteFromWebService(string URL, string tbName, string where)
         {
-            bool ret = false;
             string[] names = new string[] { "_TableName", "_Where" };
             Object[] values = new Object[] { tbName, where };
-            ret = IUDFromWebService(URL, "DeleteDB", names, values);
-            return ret;
+            return IUDFromWebService(URL, "DeleteDB", names, values);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static object ExecProcFromWebService(string URL, string methodName, string[] parsN, Object[] parsV)
@@ -1597,15 +1569,14 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static XmlDataDocument ConvertDataSetToXMLDoc(DataSet dataset)
         {
-            XmlDataDocument xmlDataDoc = new System.Xml.XmlDataDocument(dataset);
+            XmlDataDocument xmlDataDoc = new XmlDataDocument(dataset);
             for (int j = 0; j < dataset.Tables[0].Columns.Count; j++)
             {
                 if (dataset.Tables[0].Columns[j].DataType == typeof(DateTime))
                 {
                     string coName = dataset.Tables[0].Columns[j].ColumnName;
                     XmlElement root = xmlDataDoc.DocumentElement;
-                    string name1 = root.FirstChild.Name;
-                    XmlNodeList nodeList = root.SelectNodes(name1);
+                    XmlNodeList nodeList = root.SelectNodes(root.FirstChild.Name);
                     foreach (XmlNode xmlNode in nodeList)
                     {
                         XmlNodeList coNode = xmlNode.SelectNodes(coName);
@@ -1622,7 +1593,7 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static XmlDataDocument BuildXml(DataSet ds)
         {
-            XmlDataDocument xmlDataDoc = new System.Xml.XmlDataDocument(ds);
+            XmlDataDocument xmlDataDoc = new XmlDataDocument(ds);
 
             for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
             {
@@ -1630,8 +1601,7 @@ namespace OPHelper
                 {
                     string coName = ds.Tables[0].Columns[j].ColumnName;
                     XmlElement root = xmlDataDoc.DocumentElement;
-                    string name1 = root.FirstChild.Name;
-                    XmlNodeList nodeList = root.SelectNodes(name1);
+                    XmlNodeList nodeList = root.SelectNodes(root.FirstChild.Name);
                     foreach (XmlNode xmlNode in nodeList)
                     {
                         XmlNodeList coNode = xmlNode.SelectNodes(coName);
@@ -1663,9 +1633,7 @@ namespace OPHelper
                     ms.Read(temp, 0, count);
 
                     //返回Unicode编码的文本
-                    UnicodeEncoding ucode = new UnicodeEncoding();
-                    string returnStr = ucode.GetString(temp).Trim();
-                    return returnStr;
+                    return Encoding.Unicode.GetString(temp).Trim();
                 }
                 catch (Exception ex)
                 {
@@ -1736,7 +1704,7 @@ namespace OPHelper
             Regex re = new Regex("\\\\u([0-9A-F]{2,})");
             val = re.Replace(str, delegate(Match m1)
             {
-                return ((char)System.Convert.ToInt32(m1.Groups[1].Value, 16)).ToString();
+                return ((char)Convert.ToInt32(m1.Groups[1].Value, 16)).ToString();
             });
             return val;
         }
@@ -1959,7 +1927,7 @@ namespace OPHelper
             object ret;
             if(obj is Dictionary<string, object>)
             {
-                Dictionary<string, object> dic = (Dictionary<string, object>)(obj);
+                Dictionary<string, object> dic = (Dictionary<string, object>)obj;
                 ret = dic[outName];
             }
             else
@@ -1973,7 +1941,7 @@ namespace OPHelper
             object obj = ExecProcFromWcf(url, procName, param);
             if (obj is Dictionary<string, object>)
             {
-                ret = (Dictionary<string, object>)(obj);
+                ret = (Dictionary<string, object>)obj;
             }
             return ret;
         }
@@ -2111,10 +2079,7 @@ namespace OPHelper
             DateTime now = DateTime.Now;
             while (true)
             {
-                DateTime now2 = DateTime.Now;
-                TimeSpan sp = now2 - now;
-                double ss = sp.TotalSeconds;
-                if (ss > second)
+                if ((DateTime.Now - now).TotalSeconds > second)
                     break;
             }
         }
