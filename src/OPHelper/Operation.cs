@@ -157,17 +157,17 @@ namespace OPHelper
             PropertyInfo[] propertys = type.GetProperties();
 
             int len = propertys.Count(t => t.DeclaringType == type && !t.Name.ToUpper().Equals("PROPLEN"));
-            object[] names = new object[len];
+            object[] values = new object[len];
             len = 0;
             for (int i = 0; i < propertys.Length; i++)
             {
                 if (propertys[i].DeclaringType == type && !propertys[i].Name.ToUpper().Equals("PROPLEN"))
                 {
-                    names[len] = GetPropertyValue(obj, propertys[i].Name);
+                    values[len] = GetPropertyValue(obj, propertys[i].Name);
                     len++;
                 }
             }
-            return names;
+            return values;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static object[] GetPropertyValues(object obj, string[] fieldNames)
@@ -185,8 +185,8 @@ namespace OPHelper
             object obj = null;
             try
             {
-                Assembly DLL = Assembly.LoadFrom(DLLFile);
-                Type type = DLL.GetType(Namespace + "." + className);
+                Assembly assembly = Assembly.LoadFrom(DLLFile);
+                Type type = assembly.GetType(Namespace + "." + className);
                 if (type != null)
                 {
                     obj = Activator.CreateInstance(type);
@@ -414,7 +414,7 @@ namespace OPHelper
                 T o = new T();
                 foreach (PropertyInfo propertyinfo in propertys)
                 {
-                    string strType = "";
+                    string text = "";
                     int index = -1;
                     if (propertyinfo.DeclaringType == type)
                     {
@@ -424,20 +424,20 @@ namespace OPHelper
                         {
                             if (dr[columnName] != DBNull.Value && dr[columnName] is DateTime)
                             {
-                                strType = ((DateTime)dr[columnName]).ToString("yyyy/MM/dd HH:mm:ss");
+                                text = ((DateTime)dr[columnName]).ToString("yyyy/MM/dd HH:mm:ss");
                             }
                             else
                             {
-                                strType = dr[columnName].ToString();
+                                text = dr[columnName].ToString();
                             }
                         }
                     }
-                    if (Convert.IsDBNull(strType))
-                        strType = null;
+                    if (Convert.IsDBNull(text))
+                        text = null;
                     if (propertyinfo.CanWrite && index != -1)
                     {
                         Type propType = Nullable.GetUnderlyingType(propertyinfo.PropertyType) ?? propertyinfo.PropertyType;
-                        object value = strType;
+                        object value = text;
                         if (propType != typeof(string))
                             value = Convert.IsDBNull(dr[index]) ? null : Convert.ChangeType(dr[index], propType);
                         propertyinfo.SetValue(o, value, null);
@@ -686,8 +686,8 @@ namespace OPHelper
             bool ret = false;
             try
             {
-                IPAddress[] _IPAddreses = Dns.GetHostAddresses(ip);
-                if (_IPAddreses != null)
+                IPAddress[] addresses = Dns.GetHostAddresses(ip);
+                if (addresses != null)
                 {
                     Ping ping = new Ping();                                 //创建Ping对象
 
@@ -696,10 +696,10 @@ namespace OPHelper
 
                     byte[] data = Encoding.ASCII.GetBytes("Wanderfull");    //使用的ping文本数据
                     //接受返回对象
-                    PingReply ret2 = ping.Send(ip, timeout * 1000, data, pingOptions);
-                    if (ret2 != null)
+                    PingReply reply = ping.Send(ip, timeout * 1000, data, pingOptions);
+                    if (reply != null)
                     {
-                        if (ret2.Status == IPStatus.Success)
+                        if (reply.Status == IPStatus.Success)
                             ret = true;
                     }
                 }
@@ -1786,7 +1786,7 @@ namespace OPHelper
         }
         #endregion
 
-        #region "操作系统总裁"
+        #region "操作系统"
         /// <summary>
         /// 获取操作系统版本
         /// </summary>
