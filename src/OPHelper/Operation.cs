@@ -816,24 +816,7 @@ namespace OPHelper
         public static string AddCrc16All(string val)
         {
             byte[] bt = HexStrToByte(val);
-            byte[] nBt = new byte[bt.Length + 2];
-            int intValue = 0xffff;
-            int intPolynom = 0xA001;
-            for (int i = 0; i < bt.Length; i++)
-            {
-                intValue ^= bt[i];
-                for (int j = 0; j < 8; j++)
-                {
-                    int tmpBit = intValue & 0x0001;
-                    intValue >>= 1;
-                    if (tmpBit == 1)
-                        intValue ^= intPolynom;
-                }
-            }
-            Array.Copy(bt, 0, nBt, 0, bt.Length);
-            nBt[nBt.Length - 2] = (byte)(intValue & 0xFF);
-            nBt[nBt.Length - 1] = (byte)(intValue >> 8);
-            return ByteToHexStr(nBt);
+            return ByteToHexStr(MergerByte(bt, Crc16.DataCrc(bt)));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CreateRegistCode(string companyName)
@@ -1593,27 +1576,7 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static XmlDataDocument BuildXml(DataSet ds)
         {
-            XmlDataDocument xmlDataDoc = new XmlDataDocument(ds);
-
-            for (int j = 0; j < ds.Tables[0].Columns.Count; j++)
-            {
-                if (ds.Tables[0].Columns[j].DataType == typeof(DateTime))
-                {
-                    string coName = ds.Tables[0].Columns[j].ColumnName;
-                    XmlElement root = xmlDataDoc.DocumentElement;
-                    XmlNodeList nodeList = root.SelectNodes(root.FirstChild.Name);
-                    foreach (XmlNode xmlNode in nodeList)
-                    {
-                        XmlNodeList coNode = xmlNode.SelectNodes(coName);
-                        ds.EnforceConstraints = false;
-                        foreach (XmlNode coTemp in coNode)
-                        {
-                            coTemp.InnerText = Convert.ToDateTime(coTemp.InnerText).ToString("yyyy/MM/dd HH:mm:ss");
-                        }
-                    }
-                }
-            }
-            return xmlDataDoc;
+            return ConvertDataSetToXMLDoc(ds);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ConvertDataTableToXmlStr(DataTable dt)
