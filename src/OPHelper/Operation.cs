@@ -1107,9 +1107,17 @@ namespace OPHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Dictionary<string, object> JsonToDictionary(string json)
         {
-            if (json.StartsWith("{{")) json = json.Substring(1, json.Length - 2);
+            json = TrimDictionaryBraces(json);
             Dictionary<string, object> ret = (Dictionary<string, object>)JsonConvert.DeserializeObject(json, typeof(Dictionary<string, object>));
             return ret;
+        }
+        /// <summary>
+        /// Takes off the outer pair of braces that DictionaryToJson puts around its JSON.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string TrimDictionaryBraces(string json)
+        {
+            return json.StartsWith("{{") ? json.Substring(1, json.Length - 2) : json;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Dictionary<string, object> ArrayToDictionary(string[] nameArray, Object[] valueArray)
@@ -1264,7 +1272,7 @@ namespace OPHelper
             string ret = "";
             try
             {
-                if (source.StartsWith("{{")) source = source.Substring(1, source.Length - 2);
+                source = TrimDictionaryBraces(source);
                 var json = (JContainer)JsonConvert.DeserializeObject(source);
                 if(json is JArray)
                 {
